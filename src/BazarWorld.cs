@@ -6,7 +6,6 @@
  */
 using System;
 using RoR2;
-using RoR2.Artifacts;
 using UnityEngine;
 using UnityEngine.Networking;
 

@@ -1,0 +1,159 @@
+/*
+ * Plain stand-in of the Unity engine, which can't run here: only the members that src/, the
+ * example and the tests call. Every object created stays live and is what
+ * Resources.FindObjectsOfTypeAll returns.
+ */
+using System.Collections.Generic;
+using System.Linq;
+using System.Reflection;
+
+namespace UnityEngine
+{
+    public class Object
+    {
+        internal static readonly List<Object> Live = new List<Object>();
+        private static int _lastId;
+        private readonly int _id = ++_lastId;
+
+        public string name;
+
+        public Object()
+        {
+            Live.Add(this);
+        }
+
+        public int GetInstanceID() => _id;
+
+        public static implicit operator bool(Object obj) => obj != null;
+
+        public static GameObject Instantiate(GameObject original, Vector3 position, Quaternion rotation)
+        {
+            return new GameObject(original.name + "(Clone)");
+        }
+    }
+
+    public class GameObject : Object
+    {
+        private readonly List<Component> _components = new List<Component>();
+
+        public GameObject(string name)
+        {
+            this.name = name;
+        }
+
+        /// <summary>
+        /// Adds the component and calls its Awake, as the engine does.
+        /// </summary>
+        public T AddComponent<T>() where T : Component, new()
+        {
+            var component = new T { gameObject = this };
+            _components.Add(component);
+            typeof(T).GetMethod("Awake", BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic)?.Invoke(component, null);
+            return component;
+        }
+
+        public T GetComponent<T>() => _components.OfType<T>().FirstOrDefault();
+    }
+
+    public class Component : Object
+    {
+        public GameObject gameObject;
+
+        public T GetComponent<T>() => gameObject.GetComponent<T>();
+    }
+
+    public class MonoBehaviour : Component
+    {
+    }
+
+    public static class Resources
+    {
+        public static T[] FindObjectsOfTypeAll<T>() where T : Object => Object.Live.OfType<T>().ToArray();
+    }
+
+    public static class Mathf
+    {
+        public static int Max(int a, int b) => a > b ? a : b;
+
+        public static int Clamp(int value, int min, int max) => value < min ? min : value > max ? max : value;
+
+        public static int RoundToInt(float f) => (int)System.Math.Round(f);
+    }
+
+    public static class Random
+    {
+        private static readonly System.Random Source = new System.Random();
+
+        public static float Range(float min, float max) => min + (float)Source.NextDouble() * (max - min);
+    }
+
+    public struct Color
+    {
+        public float r, g, b, a;
+
+        public Color(float r, float g, float b)
+        {
+            this.r = r;
+            this.g = g;
+            this.b = b;
+            a = 1f;
+        }
+
+        public static Color white => new Color(1f, 1f, 1f);
+    }
+
+    public struct Vector3
+    {
+        public float x, y, z;
+
+        public Vector3(float x, float y, float z)
+        {
+            this.x = x;
+            this.y = y;
+            this.z = z;
+        }
+
+        public static Vector3 zero => new Vector3(0f, 0f, 0f);
+
+        public override string ToString() => "(" + x.ToString("F1") + ", " + y.ToString("F1") + ", " + z.ToString("F1") + ")";
+    }
+
+    public struct Quaternion
+    {
+        public static Quaternion identity => new Quaternion();
+    }
+}
+
+namespace UnityEngine.Networking
+{
+    public static class NetworkServer
+    {
+        private static uint _lastNetId;
+
+        public static bool active;
+
+        /// <summary>
+        /// Gives the object's NetworkIdentity, if it has one, its network id.
+        /// </summary>
+        public static void Spawn(GameObject obj)
+        {
+            var identity = obj.GetComponent<NetworkIdentity>();
+            if (identity != null) identity.netId = new NetworkInstanceId(++_lastNetId);
+        }
+    }
+
+    public class NetworkIdentity : MonoBehaviour
+    {
+        public NetworkInstanceId netId;
+    }
+
+    public struct NetworkInstanceId
+    {
+        public NetworkInstanceId(uint value)
+        {
+            Value = value;
+        }
+
+        public uint Value { get; }
+    }
+}
