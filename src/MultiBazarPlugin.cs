@@ -1,10 +1,13 @@
 /*
  * The plug-in class that the BepInEx loader calls. Awake keeps the loader's log and binds the
- * settings that the other classes read.
+ * settings that the other classes read, applies this assembly's Harmony patches and, at each run
+ * start, clears the run's gold and builds the shop catalog.
  */
 using BepInEx;
 using BepInEx.Configuration;
 using BepInEx.Logging;
+using HarmonyLib;
+using RoR2;
 
 namespace MultiBazar
 {
@@ -30,6 +33,14 @@ namespace MultiBazar
             DroneInterval = Config.Bind("Золото", "DroneInterval", 25, "Золото в начале стадии за каждого дрона игрока.");
             RemovePrinters = Config.Bind("Мир", "RemovePrinters", true, "Убирать 3D-принтеры из пула сундуков.");
             EnableDrones = Config.Bind("Мир", "EnableDrones", true, "Создавать дронов базара на каждой стадии.");
+
+            new Harmony(PluginGuid).PatchAll(typeof(MultiBazarPlugin).Assembly);
+            // By the run start the game's catalogs are filled; Initialize builds the shop only once.
+            Run.onRunStartGlobal += run =>
+            {
+                BazarState.ResetRun();
+                BazarContent.Initialize();
+            };
         }
     }
 }

@@ -190,6 +190,17 @@ namespace RoR2
     {
         public static Run instance;
 
+        public static event Action<Run> onRunStartGlobal;
+
         public int stageClearCount;
+
+        /// <summary>
+        /// The host starts the run: it becomes the current one and the run-start event is raised.
+        /// </summary>
+        public void Start()
+        {
+            instance = this;
+            onRunStartGlobal?.Invoke(this);
+        }
     }
 }

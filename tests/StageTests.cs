@@ -1,0 +1,110 @@
+using System.Linq;
+using RoR2;
+using UnityEngine;
+using UnityEngine.Networking;
+using Xunit;
+
+namespace MultiBazar.Tests
+{
+    public class StageTests
+    {
+        [Fact]
+        public void PlayerBodyStartPaysStartingGoldThenTheStageBonus()
+        {
+            NetworkServer.active = false;
+            Host.StartRun();
+
+            Host.Body(Host.Player).Start();
+            Assert.Equal(250, BazarState.GetGold(Host.Player));
+            Host.Body(Host.Player).Start();
+            Assert.Equal(300, BazarState.GetGold(Host.Player));
+        }
+
+        [Fact]
+        public void DronesPayLiveOwnersAndOnlyPlayerBodiesStartTheStage()
+        {
+            NetworkServer.active = false;
+            Host.StartRun();
+            var owner = Host.Master(false);
+            BazarState.Drones[BazarState.Key(owner)] = 2;
+            BazarState.Drones[-1] = 5;
+
+            Host.Body(Host.Master(false)).Start();
+            Assert.Empty(BazarState.Gold);
+
+            Host.Body(Host.Player).Start();
+            Assert.Equal(2 * MultiBazarPlugin.DroneInterval.Value, BazarState.GetGold(owner));
+            Assert.Equal(2, BazarState.Gold.Count);
+        }
+
+        [Fact]
+        public void ServerStageStartRemovesPrintersEverywhereAndSpawnsDrones()
+        {
+            NetworkServer.active = true;
+            Host.StartRun().stageClearCount = 5;
+            var first = StageInfo("iscDuplicator", "iscChest1");
+            var second = StageInfo("iscduplicatorlarge", "isc3DPrinterMili", "MegaPRINTER");
+            int drones = Drones();
+
+            var log = Host.Logged(() => Host.Body(Host.Player).Start());
+
+            Assert.Equal(new[] { 0, 24 }, first.Select(c => c.selectionWeight));
+            Assert.All(second, c => Assert.Equal(0, c.selectionWeight));
+            Assert.Contains("3D-принтеры убраны из пула сундуков: ", log);
+            Assert.Equal(drones + 3, Drones());
+        }
+
+        [Fact]
+        public void WorldRulesKeepToTheirSettingsAndTheServer()
+        {
+            var run = Host.StartRun();
+            var cards = StageInfo("iscDuplicator");
+            int drones = Drones();
+            try
+            {
+                NetworkServer.active = false;
+                Host.Body(Host.Player).Start();
+                Assert.Equal(24, cards[0].selectionWeight);
+                Assert.Equal(drones, Drones());
+
+                NetworkServer.active = true;
+                MultiBazarPlugin.RemovePrinters.Value = false;
+                Host.Body(Host.Player).Start();
+                Assert.Equal(24, cards[0].selectionWeight);
+                Assert.Equal(drones + 1, Drones());
+
+                MultiBazarPlugin.RemovePrinters.Value = true;
+                MultiBazarPlugin.EnableDrones.Value = false;
+                run.stageClearCount = 2;
+                Host.Body(Host.Player).Start();
+                Assert.Equal(0, cards[0].selectionWeight);
+                Assert.Equal(drones + 1, Drones());
+
+                MultiBazarPlugin.EnableDrones.Value = true;
+                Host.Body(Host.Player).Start();
+                Assert.Equal(drones + 3, Drones());
+            }
+            finally
+            {
+                MultiBazarPlugin.RemovePrinters.Value = true;
+                MultiBazarPlugin.EnableDrones.Value = true;
+            }
+        }
+
+        private static DirectorCard[] StageInfo(params string[] names)
+        {
+            var cards = names.Select(n => new DirectorCard { spawnCard = new SpawnCard { name = n }, selectionWeight = 24 }).ToArray();
+            var stage = new GameObject("StageInfo").AddComponent<ClassicStageInfo>();
+            stage.interactableCategories = new DirectorCardCategorySelection
+            {
+                categories = cards.Select(c => new DirectorCardCategorySelection.Category { cards = new[] { c } }).ToArray()
+            };
+            return cards;
+        }
+
+        private static int Drones()
+        {
+            return Resources.FindObjectsOfTypeAll<GameObject>().Count(o => o.name == "BazarDrone");
+        }
+    }
+}
