@@ -128,17 +128,13 @@ namespace UnityEngine.Networking
 {
     public static class NetworkServer
     {
-        private static uint _lastNetId;
-
         public static bool active;
 
         /// <summary>
-        /// Gives the object's NetworkIdentity, if it has one, its network id.
+        /// There are no clients here to send the object to.
         /// </summary>
         public static void Spawn(GameObject obj)
         {
-            var identity = obj.GetComponent<NetworkIdentity>();
-            if (identity != null) identity.netId = new NetworkInstanceId(++_lastNetId);
         }
     }
 
@@ -149,11 +145,6 @@ namespace UnityEngine.Networking
 
     public struct NetworkInstanceId
     {
-        public NetworkInstanceId(uint value)
-        {
-            Value = value;
-        }
-
-        public uint Value { get; }
+        public uint Value;
     }
 }
