@@ -237,12 +237,12 @@ namespace MultiBazar
         }
 
         /// <summary>
-        /// Walks every value declared on EquipmentIndex and yields only the definitions the catalog
+        /// Walks every index the catalog holds and yields only the definitions the catalog
         /// returns as non-null.
         /// </summary>
         private static System.Collections.Generic.IEnumerable<EquipmentDef> AllEquipment()
         {
-            foreach (EquipmentIndex idx in System.Enum.GetValues(typeof(EquipmentIndex)))
+            for (var idx = (EquipmentIndex)0; (int)idx < EquipmentCatalog.equipmentCount; idx++)
             {
                 var def = EquipmentCatalog.GetEquipmentDef(idx);
                 if (def != null) yield return def;

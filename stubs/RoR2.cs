@@ -127,19 +127,11 @@ namespace RoR2
     }
 
     /// <summary>
-    /// None, and the slots that EquipmentCatalog.SetEquipmentDefs fills in order.
+    /// Only None is declared; the catalog numbers the definitions it is given from 0.
     /// </summary>
     public enum EquipmentIndex
     {
-        None = -1,
-        Slot0,
-        Slot1,
-        Slot2,
-        Slot3,
-        Slot4,
-        Slot5,
-        Slot6,
-        Slot7
+        None = -1
     }
 
     public class EquipmentDef : UnityEngine.Object
@@ -150,6 +142,8 @@ namespace RoR2
     public static class EquipmentCatalog
     {
         private static EquipmentDef[] _defs = new EquipmentDef[0];
+
+        public static int equipmentCount => _defs.Length;
 
         public static void SetEquipmentDefs(EquipmentDef[] defs) => _defs = defs;
 
