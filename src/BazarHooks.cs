@@ -1,6 +1,6 @@
 /*
- * Connects the game to the shop through two Harmony postfixes. When a player body starts, stage
- * setup runs: gold first, then world rules. Every character death may award gold to a player
+ * Connects the game to the shop through two Harmony postfixes. When the first player body of a
+ * stage starts, stage setup runs: gold first, then world rules. Every character death may award gold to a player
  * killer. Each entry point catches and logs its own exceptions, so a failure never propagates into
  * the patched game method.
  */
@@ -58,11 +58,13 @@ namespace MultiBazar
 
     /// <summary>
     /// Runs after Start of every character body. Only player-controlled ones pass the checks below,
-    /// and each one that does triggers stage setup again.
+    /// and the first one that does in a stage triggers its stage setup.
     /// </summary>
     [HarmonyPatch(typeof(CharacterBody), "Start")]
     internal static class PatchStageBegin
     {
+        private static Stage lastStage;
+
         [HarmonyPostfix]
         private static void Postfix(CharacterBody __instance)
         {
@@ -71,6 +73,8 @@ namespace MultiBazar
                 if (__instance == null) return;
                 if (__instance.master == null) return;
                 if (__instance.master.playerCharacterMasterController == null) return;
+                if (Stage.instance == lastStage) return;
+                lastStage = Stage.instance;
                 BazarHooks.OnStageBegin();
             }
             catch (Exception e)

@@ -1,6 +1,6 @@
 /*
  * The host's part that the tests share, made once a process as the shop catalog is: the game's
- * items and equipment, a stage, a drone master and a player with its local user, then the
+ * items and equipment, a drone master and a player with its local user, then the
  * plug-in loaded as the loader does and a first run started, whose log FirstRunLog keeps.
  */
 using System;
@@ -29,7 +29,6 @@ namespace MultiBazar.Tests
                 Feather, Item("LunarDagger", ItemTier.Lunar), Knurl, Item("TreasureCacheVoid", ItemTier.VoidTier1)
             });
             EquipmentCatalog.SetEquipmentDefs(new[] { new EquipmentDef { name = "Fruit" }, BackupMagazine, Meteor, new EquipmentDef { name = "Tonic", isLunar = true } });
-            Stage.instance = new GameObject("Stage").AddComponent<Stage>();
             new GameObject("Drone1Master");
             Player = Master(true);
             LocalUserManager.localUsers.Add(new LocalUser { cachedMaster = Player });
@@ -43,6 +42,15 @@ namespace MultiBazar.Tests
             var run = new GameObject("Run").AddComponent<Run>();
             run.Start();
             return run;
+        }
+
+        /// <summary>
+        /// A new stage loads and the player's body starts in it.
+        /// </summary>
+        public static void NextStage()
+        {
+            Stage.instance = new GameObject("Stage").AddComponent<Stage>();
+            Body(Player).Start();
         }
 
         public static CharacterMaster Master(bool player)

@@ -14,9 +14,12 @@ namespace MultiBazar.Tests
             NetworkServer.active = false;
             Host.StartRun();
 
+            Host.NextStage();
+            Assert.Equal(250, BazarState.GetGold(Host.Player));
+            // A body that respawns in the same stage starts no second setup.
             Host.Body(Host.Player).Start();
             Assert.Equal(250, BazarState.GetGold(Host.Player));
-            Host.Body(Host.Player).Start();
+            Host.NextStage();
             Assert.Equal(300, BazarState.GetGold(Host.Player));
         }
 
@@ -32,7 +35,7 @@ namespace MultiBazar.Tests
             Host.Body(Host.Master(false)).Start();
             Assert.Empty(BazarState.Gold);
 
-            Host.Body(Host.Player).Start();
+            Host.NextStage();
             Assert.Equal(2 * MultiBazarPlugin.DroneInterval.Value, BazarState.GetGold(owner));
             Assert.Equal(2, BazarState.Gold.Count);
         }
@@ -46,7 +49,7 @@ namespace MultiBazar.Tests
             var second = StageInfo("iscduplicatorlarge", "isc3DPrinterMili", "MegaPRINTER");
             int drones = Drones();
 
-            var log = Host.Logged(() => Host.Body(Host.Player).Start());
+            var log = Host.Logged(() => Host.NextStage());
 
             Assert.Equal(new[] { 0, 24 }, first.Select(c => c.selectionWeight));
             Assert.All(second, c => Assert.Equal(0, c.selectionWeight));
@@ -63,25 +66,25 @@ namespace MultiBazar.Tests
             try
             {
                 NetworkServer.active = false;
-                Host.Body(Host.Player).Start();
+                Host.NextStage();
                 Assert.Equal(24, cards[0].selectionWeight);
                 Assert.Equal(drones, Drones());
 
                 NetworkServer.active = true;
                 MultiBazarPlugin.RemovePrinters.Value = false;
-                Host.Body(Host.Player).Start();
+                Host.NextStage();
                 Assert.Equal(24, cards[0].selectionWeight);
                 Assert.Equal(drones + 1, Drones());
 
                 MultiBazarPlugin.RemovePrinters.Value = true;
                 MultiBazarPlugin.EnableDrones.Value = false;
                 run.stageClearCount = 2;
-                Host.Body(Host.Player).Start();
+                Host.NextStage();
                 Assert.Equal(0, cards[0].selectionWeight);
                 Assert.Equal(drones + 1, Drones());
 
                 MultiBazarPlugin.EnableDrones.Value = true;
-                Host.Body(Host.Player).Start();
+                Host.NextStage();
                 Assert.Equal(drones + 3, Drones());
             }
             finally
