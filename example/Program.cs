@@ -42,7 +42,6 @@ namespace MultiBazar.Example
 
             var player = new GameObject("PlayerMaster").AddComponent<CharacterMaster>();
             player.gameObject.AddComponent<PlayerCharacterMasterController>();
-            LocalUserManager.localUsers.Add(new LocalUser { cachedMaster = player });
 
             new GameObject("BepInEx").AddComponent<MultiBazarPlugin>();
             new GameObject("Run").AddComponent<Run>().Start();

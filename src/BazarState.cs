@@ -80,11 +80,8 @@ namespace MultiBazar
 
         public static void HandleStageStart()
         {
-            var masters = new List<CharacterMaster>();
-            // Only the first local user's master is credited here, not every master from
-            // PlayerMasters.
-            var localUser = LocalUserManager.GetFirstLocalUser();
-            if (localUser != null && localUser.cachedMaster != null) masters.Add(localUser.cachedMaster);
+            // Every player's master is credited, also on a server with no local user.
+            var masters = PlayerMasters();
 
             if (MultiBazarPlugin.StartingGold.Value > 0f)
             {

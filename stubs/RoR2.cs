@@ -64,18 +64,6 @@ namespace RoR2
         }
     }
 
-    public class LocalUser
-    {
-        public CharacterMaster cachedMaster;
-    }
-
-    public static class LocalUserManager
-    {
-        public static readonly List<LocalUser> localUsers = new List<LocalUser>();
-
-        public static LocalUser GetFirstLocalUser() => localUsers.Count > 0 ? localUsers[0] : null;
-    }
-
     public enum ItemIndex
     {
         None = -1

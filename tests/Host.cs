@@ -1,7 +1,7 @@
 /*
  * The host's part that the tests share, made once a process as the shop catalog is: the game's
- * items and equipment, a drone master and a player with its local user, then the
- * plug-in loaded as the loader does and a first run started, whose log FirstRunLog keeps.
+ * items and equipment, a drone master and a player, then the plug-in loaded as the loader does
+ * and a first run started, whose log FirstRunLog keeps.
  */
 using System;
 using System.IO;
@@ -31,7 +31,6 @@ namespace MultiBazar.Tests
             EquipmentCatalog.SetEquipmentDefs(new[] { new EquipmentDef { name = "Fruit" }, BackupMagazine, Meteor, new EquipmentDef { name = "Tonic", isLunar = true } });
             new GameObject("Drone1Master");
             Player = Master(true);
-            LocalUserManager.localUsers.Add(new LocalUser { cachedMaster = Player });
 
             new GameObject("BepInEx").AddComponent<MultiBazarPlugin>();
             FirstRunLog = Logged(() => StartRun());

@@ -13,9 +13,11 @@ namespace MultiBazar.Tests
         {
             NetworkServer.active = false;
             Host.StartRun();
+            var otherPlayer = Host.Master(true);
 
             Host.NextStage();
             Assert.Equal(250, BazarState.GetGold(Host.Player));
+            Assert.Equal(250, BazarState.GetGold(otherPlayer));
             // A body that respawns in the same stage starts no second setup.
             Host.Body(Host.Player).Start();
             Assert.Equal(250, BazarState.GetGold(Host.Player));
@@ -37,7 +39,7 @@ namespace MultiBazar.Tests
 
             Host.NextStage();
             Assert.Equal(2 * MultiBazarPlugin.DroneInterval.Value, BazarState.GetGold(owner));
-            Assert.Equal(2, BazarState.Gold.Count);
+            Assert.DoesNotContain(-1, BazarState.Gold.Keys);
         }
 
         [Fact]
