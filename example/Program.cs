@@ -38,7 +38,9 @@ namespace MultiBazar.Example
                 }
             };
             Stage.instance = new GameObject("Stage").AddComponent<Stage>();
-            new GameObject("Drone1Master");
+            var droneMaster = new GameObject("Drone1Master").AddComponent<CharacterMaster>();
+            droneMaster.bodyPrefab = new GameObject("Drone1Body");
+            droneMaster.bodyPrefab.AddComponent<CharacterBody>();
 
             var player = new GameObject("PlayerMaster").AddComponent<CharacterMaster>();
             player.gameObject.AddComponent<PlayerCharacterMasterController>();

@@ -103,6 +103,8 @@ namespace MultiBazar
                 // Spawned through NetworkServer so clients receive the object; ApplyStageRules
                 // reaches this only while the server is active.
                 NetworkServer.Spawn(go);
+                // The master spawns its body at the same point, so the drone stands in the level.
+                go.GetComponent<CharacterMaster>().SpawnBody(pos, Quaternion.identity);
                 MultiBazarPlugin.Log.LogInfo("Дрон базара появился на позиции " + pos);
             }
         }

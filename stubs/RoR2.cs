@@ -41,7 +41,19 @@ namespace RoR2
             InstancesList.Add(this);
         }
 
+        public GameObject bodyPrefab;
+
         public PlayerCharacterMasterController playerCharacterMasterController => GetComponent<PlayerCharacterMasterController>();
+
+        /// <summary>
+        /// Makes a body from bodyPrefab, driven by this master. There is no scene to place it in.
+        /// </summary>
+        public CharacterBody SpawnBody(Vector3 position, Quaternion rotation)
+        {
+            var body = UnityEngine.Object.Instantiate(bodyPrefab, position, rotation).GetComponent<CharacterBody>();
+            body.master = this;
+            return body;
+        }
     }
 
     public class PlayerCharacterMasterController : MonoBehaviour

@@ -28,7 +28,7 @@ namespace UnityEngine
 
         public static GameObject Instantiate(GameObject original, Vector3 position, Quaternion rotation)
         {
-            return new GameObject(original.name + "(Clone)");
+            return original.Copy(original.name + "(Clone)");
         }
     }
 
@@ -53,6 +53,22 @@ namespace UnityEngine
         }
 
         public T GetComponent<T>() => _components.OfType<T>().FirstOrDefault();
+
+        /// <summary>
+        /// A new object with a copy of each component and its public fields, as the engine makes.
+        /// </summary>
+        internal GameObject Copy(string copyName)
+        {
+            var copy = new GameObject(copyName);
+            foreach (var component in _components)
+            {
+                var clone = (Component)System.Activator.CreateInstance(component.GetType());
+                foreach (var field in component.GetType().GetFields(BindingFlags.Instance | BindingFlags.Public)) field.SetValue(clone, field.GetValue(component));
+                clone.gameObject = copy;
+                copy._components.Add(clone);
+            }
+            return copy;
+        }
     }
 
     public class Component : Object

@@ -29,7 +29,7 @@ namespace MultiBazar.Tests
                 Feather, Item("LunarDagger", ItemTier.Lunar), Knurl, Item("TreasureCacheVoid", ItemTier.VoidTier1)
             });
             EquipmentCatalog.SetEquipmentDefs(new[] { new EquipmentDef { name = "Fruit" }, BackupMagazine, Meteor, new EquipmentDef { name = "Tonic", isLunar = true } });
-            new GameObject("Drone1Master");
+            new GameObject("Drone1Master").AddComponent<CharacterMaster>().bodyPrefab = Body(null).gameObject;
             Player = Master(true);
 
             new GameObject("BepInEx").AddComponent<MultiBazarPlugin>();

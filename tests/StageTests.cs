@@ -107,9 +107,12 @@ namespace MultiBazar.Tests
             return cards;
         }
 
+        /// <summary>
+        /// Drones that stand in the level: bodies driven by a bazar drone's master.
+        /// </summary>
         private static int Drones()
         {
-            return Resources.FindObjectsOfTypeAll<GameObject>().Count(o => o.name == "BazarDrone");
+            return Resources.FindObjectsOfTypeAll<CharacterBody>().Count(b => b.master != null && b.master.gameObject.name == "BazarDrone");
         }
     }
 }
