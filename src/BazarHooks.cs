@@ -1,8 +1,8 @@
 /*
  * Connects the game to the shop through two Harmony postfixes. When the first player body of a
- * stage starts, stage setup runs: gold first, then world rules. Every character death may award gold to a player
- * killer. Each entry point catches and logs its own exceptions, so a failure never propagates into
- * the patched game method.
+ * stage starts, stage setup runs: gold first, then world rules. Every character death may award
+ * gold to a player killer. Each entry point catches and logs its own exceptions, so a failure
+ * never propagates into the patched game method.
  */
 using System;
 using HarmonyLib;
