@@ -240,7 +240,7 @@ namespace MultiBazar
         /// Walks every index the catalog holds and yields only the definitions the catalog
         /// returns as non-null.
         /// </summary>
-        private static System.Collections.Generic.IEnumerable<EquipmentDef> AllEquipment()
+        private static IEnumerable<EquipmentDef> AllEquipment()
         {
             for (var idx = (EquipmentIndex)0; (int)idx < EquipmentCatalog.equipmentCount; idx++)
             {
