@@ -86,10 +86,8 @@ namespace MultiBazar
                 return;
             }
 
-            var stage = Stage.instance;
-            if (stage == null) return;
+            if (Stage.instance == null) return;
 
-            var pos = Vector3.zero;
             // Spawns one to three drones. A stageClearCount of 0 gives 1, 2 gives 2, and 5 is
             // capped at 3; with no run instance the count is 1.
             int count = Mathf.Clamp(Run.instance ? Run.instance.stageClearCount : 1, 1, 3);
@@ -97,7 +95,7 @@ namespace MultiBazar
             {
                 // Picks a random point in a 28 by 28 square centred on the world origin, at height
                 // 0.2.
-                pos = new Vector3(UnityEngine.Random.Range(-14f, 14f), 0.2f, UnityEngine.Random.Range(-14f, 14f));
+                var pos = new Vector3(UnityEngine.Random.Range(-14f, 14f), 0.2f, UnityEngine.Random.Range(-14f, 14f));
                 var go = UnityEngine.Object.Instantiate(prefab, pos, Quaternion.identity);
                 go.name = "BazarDrone";
                 // Spawned through NetworkServer so clients receive the object; ApplyStageRules
