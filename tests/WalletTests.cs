@@ -1,4 +1,3 @@
-using MultiBazar;
 using RoR2;
 using UnityEngine;
 using Xunit;
